@@ -9,6 +9,32 @@ namespace BrideTec.Text
     public class CaseConverter
     {
         /// <summary>
+        /// The casings that FlipCase can give a whole string
+        /// </summary>
+        public enum CaseType
+        {
+            CASE_CAPS_TITLE
+        }
+
+        /// <summary>
+        /// Takes in a string and gives the whole string the casing asked for
+        /// </summary>
+        /// <param name="str">the string to be altered</param>
+        /// <param name="caseType">the casing to give it; CASE_CAPS_TITLE makes the first
+        /// character of each word upper case and the others lower case</param>
+        /// <returns>A string containing the new alteration</returns>
+        public static string FlipCase(string str, CaseType caseType)
+        {
+            for (int i = 0; i < str.Length; i++)
+            {
+                if (i == 0 || str[i - 1] == ' ') str = ToUpper(str, i);
+                else str = ToLower(str, i);
+            }
+
+            return str;
+        }
+
+        /// <summary>
         /// Takes in a string and an index and makes the character at that index in the string a 
         /// flip of it's current case
         /// </summary>

@@ -14,8 +14,10 @@ namespace EzCDManager
             get
             {
                 RegistryKey rKey;
-                // The opened key is never closed here; it is used only as a null test.
+                // The opened key is used only as a null test and closed at once, since an open
+                // key keeps a deleted key visible.
                 rKey = Registry.CurrentUser.OpenSubKey("Software\\ZalvaNo\\EzCDManager\\");
+                if (rKey != null) rKey.Close();
                 return (rKey != null);
             }
         }
@@ -51,12 +53,13 @@ namespace EzCDManager
         /// </summary>
         public void DeleteConfig()
         {
-            // Opened only to test whether the root key exists; the tree is deleted through the
-            // parent key, since a key cannot delete itself.
+            // Opened only to test whether the root key exists, and closed again; the tree is
+            // deleted through the parent key, since a key cannot delete itself.
             rootKey = Registry.CurrentUser.OpenSubKey("Software\\ZalvaNo\\EzCDManager\\", true);
 
             if (rootKey != null)
             {
+                rootKey.Close();
                 RegistryKey defaultFolder;
                 defaultFolder = Registry.CurrentUser.OpenSubKey("Software\\ZalvaNo", true);
                 // DeleteSubKeyTree removes EzCDManager together with all its sub-keys and values

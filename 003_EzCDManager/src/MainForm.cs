@@ -44,7 +44,7 @@ namespace EzCDManager {
 				{
 					tempFile.Append(Application.CommonAppDataPath);
 				}
-				tempFile.Append("\\data.tmp");
+				tempFile.Append(Path.DirectorySeparatorChar + "data.tmp");
 
 				return tempFile.ToString();
 			}
@@ -80,6 +80,7 @@ namespace EzCDManager {
 				template.Append(DateTime.Now.ToFileTime().ToString());
 				template.Append("\" ");
 				template.Append("version=\"1.0\" ");
+				template.Append("size=\"0\" ");
 				template.Append("notes=\"\">");
 				
 				// EndDatabase
@@ -898,7 +899,7 @@ namespace EzCDManager {
 				// The compressed file is unpacked to the temp file first and loaded from there.
 				// File.Create overwrites any leftover temp file from an earlier run.
 				FileStream dataFile = File.Create(TempDataFilePath);
-				ICSharpCode.SharpZipLib.BZip2.BZip2.Decompress(openFileDialog.OpenFile(), dataFile);
+				ICSharpCode.SharpZipLib.BZip2.BZip2.Decompress(openFileDialog.OpenFile(), dataFile, false);
 				dataFile.Flush();
 				dataFile.Close();
 
@@ -950,10 +951,10 @@ namespace EzCDManager {
 
 				treeViewDatabase.ActiveXmlDocument.Save(TempDataFilePath);
 				// The XML is first written to the shared temp file and then compressed from it
-				// into the target file with a 4096-byte buffer. The temp file is deleted
-				// afterwards. Opening a database uses the same temp path, so one operation
-				// overwrites the other's temp data.
-				ICSharpCode.SharpZipLib.BZip2.BZip2.Compress(File.OpenRead(TempDataFilePath), File.Create(saveFilePath), 4096);
+				// into the target file; a block size above 9 is taken as 9. Both streams are
+				// closed by the call and the temp file is deleted afterwards. Opening a database
+				// uses the same temp path, so one operation overwrites the other's temp data.
+				ICSharpCode.SharpZipLib.BZip2.BZip2.Compress(File.OpenRead(TempDataFilePath), File.Create(saveFilePath), true, 4096);
 				File.Delete(TempDataFilePath);
 
 
