@@ -284,8 +284,10 @@ public class MainFormTests : IDisposable
     public void DeleteRemovesTheEntryFromTreeAndXml()
     {
         LoadArchive();
-        TreeNode volume = Node("//volume");
-        form.treeViewDatabase.DeleteNode(volume);
+        Point p = Node("//volume").Bounds.Location + new Size(2, 2);
+        XmlTreeViewCall("OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, p.X, p.Y, 0));
+        // The context menu's Delete acts on the selected node, which the right click selected.
+        form.treeViewDatabase.DeleteNode(form.treeViewDatabase.SelectedNode);
         Assert.Null(form.GetActiveDatabase().SelectSingleNode("//volume"));
         Assert.Empty(form.treeViewDatabase.Nodes[0].Nodes);
         Assert.True(form.buttonSaveDatatbase.Enabled);

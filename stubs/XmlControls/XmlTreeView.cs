@@ -142,6 +142,16 @@ namespace XmlControls
 			base.OnAfterLabelEdit(e);
 		}
 
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			// A right click selects the node under the mouse, which the context menu then acts on.
+			if(e.Button == MouseButtons.Right && GetNodeAt(e.X, e.Y) != null)
+			{
+				SelectedNode = GetNodeAt(e.X, e.Y);
+			}
+			base.OnMouseDown(e);
+		}
+
 		protected override void OnItemDrag(ItemDragEventArgs e)
 		{
 			base.OnItemDrag(e);
