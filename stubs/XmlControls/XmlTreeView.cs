@@ -145,9 +145,10 @@ namespace XmlControls
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			// A right click selects the node under the mouse, which the context menu then acts on.
-			if(e.Button == MouseButtons.Right && GetNodeAt(e.X, e.Y) != null)
+			TreeNode node = GetNodeAt(e.X, e.Y);
+			if(e.Button == MouseButtons.Right && node != null)
 			{
-				SelectedNode = GetNodeAt(e.X, e.Y);
+				SelectedNode = node;
 			}
 			base.OnMouseDown(e);
 		}
