@@ -347,6 +347,12 @@ public class MainFormTests : IDisposable
         Assert.Equal("Disc1", form.treeViewDatabase.Nodes[0].Nodes[0].Text);
         Assert.Equal(path, form.treeViewDatabase.ActiveXmlDocumentFileName);
         Assert.False(form.buttonSaveDatatbase.Enabled);
+
+        ((XmlElement)form.GetActiveDatabase().SelectSingleNode("//volume")).SetAttribute("borrowed_to", "Anna");
+        Assert.True((bool)Call(form, "SaveActiveDatabase", false));
+        MemoryStream xml = new MemoryStream();
+        ICSharpCode.SharpZipLib.BZip2.BZip2.Decompress(File.OpenRead(path), xml, true);
+        Assert.Contains("borrowed_to=\"Anna\"", System.Text.Encoding.UTF8.GetString(xml.ToArray()));
     }
 
     [Fact]

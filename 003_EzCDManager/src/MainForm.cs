@@ -899,7 +899,9 @@ namespace EzCDManager {
 				// The compressed file is unpacked to the temp file first and loaded from there.
 				// File.Create overwrites any leftover temp file from an earlier run.
 				FileStream dataFile = File.Create(TempDataFilePath);
-				ICSharpCode.SharpZipLib.BZip2.BZip2.Decompress(openFileDialog.OpenFile(), dataFile, false);
+				Stream compressedFile = openFileDialog.OpenFile();
+				ICSharpCode.SharpZipLib.BZip2.BZip2.Decompress(compressedFile, dataFile, false);
+				compressedFile.Close();
 				dataFile.Flush();
 				dataFile.Close();
 
