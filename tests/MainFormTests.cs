@@ -327,6 +327,11 @@ public class MainFormTests : IDisposable
     public void SaveWritesTheDatabaseBZip2CompressedToItsFile()
     {
         string path = SaveArchive();
+        // A target that cannot be created fails that save alone.
+        form.treeViewDatabase.ActiveXmlDocumentFileName = Path.Combine(path, "x.vdb");
+        Assert.ThrowsAny<Exception>(() => Call(form, "SaveActiveDatabase", false));
+        form.treeViewDatabase.ActiveXmlDocumentFileName = path;
+        Assert.True((bool)Call(form, "SaveActiveDatabase", false));
         MemoryStream xml = new MemoryStream();
         ICSharpCode.SharpZipLib.BZip2.BZip2.Decompress(File.OpenRead(path), xml, true);
         XmlDocument saved = new XmlDocument();
@@ -349,6 +354,13 @@ public class MainFormTests : IDisposable
         Assert.False(form.buttonSaveDatatbase.Enabled);
 
         ((XmlElement)form.GetActiveDatabase().SelectSingleNode("//volume")).SetAttribute("borrowed_to", "Anna");
+        // A file that is not BZip2-compressed fails to open and must leave no file held open.
+        string plain = path + ".xml";
+        File.WriteAllText(plain, Archive);
+        ((FileDialog)Field(form, "openFileDialog")).FileName = plain;
+        Answer(null, "Open", "No");
+        ClickToolBar(form.buttonLoadDatabase);
+        File.WriteAllText(plain, "");
         Assert.True((bool)Call(form, "SaveActiveDatabase", false));
         MemoryStream xml = new MemoryStream();
         ICSharpCode.SharpZipLib.BZip2.BZip2.Decompress(File.OpenRead(path), xml, true);

@@ -898,12 +898,12 @@ namespace EzCDManager {
 				
 				// The compressed file is unpacked to the temp file first and loaded from there.
 				// File.Create overwrites any leftover temp file from an earlier run.
-				FileStream dataFile = File.Create(TempDataFilePath);
-				Stream compressedFile = openFileDialog.OpenFile();
-				ICSharpCode.SharpZipLib.BZip2.BZip2.Decompress(compressedFile, dataFile, false);
-				compressedFile.Close();
-				dataFile.Flush();
-				dataFile.Close();
+				// Both files are closed even when decompression throws.
+				using(FileStream dataFile = File.Create(TempDataFilePath))
+				using(Stream compressedFile = openFileDialog.OpenFile())
+				{
+					ICSharpCode.SharpZipLib.BZip2.BZip2.Decompress(compressedFile, dataFile, false);
+				}
 
 				volumeDatabase.Load(TempDataFilePath);
 				LoadVolumeDatabase(volumeDatabase, null, false);
@@ -953,10 +953,13 @@ namespace EzCDManager {
 
 				treeViewDatabase.ActiveXmlDocument.Save(TempDataFilePath);
 				// The XML is first written to the shared temp file and then compressed from it
-				// into the target file; a block size above 9 is taken as 9. Both streams are
-				// closed by the call and the temp file is deleted afterwards. Opening a database
-				// uses the same temp path, so one operation overwrites the other's temp data.
-				ICSharpCode.SharpZipLib.BZip2.BZip2.Compress(File.OpenRead(TempDataFilePath), File.Create(saveFilePath), true, 4096);
+				// into the target file; a block size above 9 is taken as 9. The target is created
+				// before the temp file is opened, so a target that cannot be created leaves no
+				// stream open. Both streams are closed by the call and the temp file is deleted
+				// afterwards. Opening a database uses the same temp path, so one operation
+				// overwrites the other's temp data.
+				FileStream saveFile = File.Create(saveFilePath);
+				ICSharpCode.SharpZipLib.BZip2.BZip2.Compress(File.OpenRead(TempDataFilePath), saveFile, true, 4096);
 				File.Delete(TempDataFilePath);
 
 
