@@ -488,7 +488,6 @@ namespace EzCDManager
 				return;
 			}
 
-			DataChanged = false;
 			long creationTime = 0;
 			StringBuilder title = new StringBuilder("Information for ");
 			if (XmlItem.Name == "database")
@@ -564,6 +563,8 @@ namespace EzCDManager
 
 			richTextBoxNotes.Text = XmlItem.Attributes["notes"].Value;
 
+			// Filling the controls above fires their change handlers; only later edits count.
+			DataChanged = false;
 			buttonApply.Enabled = false;
 			base.Show();
 		}
