@@ -65,6 +65,7 @@ namespace EzCDManager
                 // DeleteSubKeyTree removes EzCDManager together with all its sub-keys and values
                 // in one call.
                 defaultFolder.DeleteSubKeyTree("EzCDManager");
+                defaultFolder.Close();
             }
         }
 
@@ -76,50 +77,55 @@ namespace EzCDManager
             // check for registry keys
             if (!ConfigExist)
             {
-                // CreateConfig opens the keys with write access, but OpenConfig still runs next
+                // The keys that CreateConfig opens are closed again, since OpenConfig runs next
                 // and reassigns every field, so the keys always come from OpenConfig.
                 CreateConfig();
+                CloseConfig();
             }
 
             // Opened writable because SetValue on a key opened read-only throws
             // UnauthorizedAccessException.
             OpenConfig(true);
 
-            // main window
-            mainWinKey.SetValue("LOCATION_X", appInstance.Location.X);
-            mainWinKey.SetValue("LOCATION_Y", appInstance.Location.Y);
-            mainWinKey.SetValue("WIDTH", appInstance.Width);
-            mainWinKey.SetValue("HEIGHT", appInstance.Height);
-            mainWinKey.SetValue("WINDOW_STATE", appInstance.WindowState);
+            try
+            {
+                // main window
+                mainWinKey.SetValue("LOCATION_X", appInstance.Location.X);
+                mainWinKey.SetValue("LOCATION_Y", appInstance.Location.Y);
+                mainWinKey.SetValue("WIDTH", appInstance.Width);
+                mainWinKey.SetValue("HEIGHT", appInstance.Height);
+                mainWinKey.SetValue("WINDOW_STATE", appInstance.WindowState);
 
-            // db view
-            dbViewKey.SetValue("WIDTH", appInstance.treeViewDatabase.Width);
-            dbViewKey.SetValue("HEIGHT", appInstance.treeViewDatabase.Height);
-            dbViewKey.SetValue("SPLITTER_LOCATION_X", appInstance.splitterDBView.Location.X);
-            dbViewKey.SetValue("SPLITTER_LOCATION_Y", appInstance.splitterDBView.Location.Y);
+                // db view
+                dbViewKey.SetValue("WIDTH", appInstance.treeViewDatabase.Width);
+                dbViewKey.SetValue("HEIGHT", appInstance.treeViewDatabase.Height);
+                dbViewKey.SetValue("SPLITTER_LOCATION_X", appInstance.splitterDBView.Location.X);
+                dbViewKey.SetValue("SPLITTER_LOCATION_Y", appInstance.splitterDBView.Location.Y);
 
-            // item view
-            itemViewKey.SetValue("WIDTH", appInstance.listViewVolumeItemInfo.Width);
-            itemViewKey.SetValue("HEIGHT", appInstance.listViewVolumeItemInfo.Height);
-            itemViewKey.SetValue("COLUMN_0_WIDTH", appInstance.columnItemFileName.Width);
-            itemViewKey.SetValue("COLUMN_1_WIDTH", appInstance.columnItemFileSize.Width);
-            itemViewKey.SetValue("COLUMN_2_WIDTH", appInstance.columnItemFileChangedDateTime.Width);
-            itemViewKey.SetValue("SORT_COLUMN", appInstance.itemListSortManager.Column);
-            itemViewKey.SetValue("SORT_ORDER", appInstance.itemListSortManager.SortOrder);
+                // item view
+                itemViewKey.SetValue("WIDTH", appInstance.listViewVolumeItemInfo.Width);
+                itemViewKey.SetValue("HEIGHT", appInstance.listViewVolumeItemInfo.Height);
+                itemViewKey.SetValue("COLUMN_0_WIDTH", appInstance.columnItemFileName.Width);
+                itemViewKey.SetValue("COLUMN_1_WIDTH", appInstance.columnItemFileSize.Width);
+                itemViewKey.SetValue("COLUMN_2_WIDTH", appInstance.columnItemFileChangedDateTime.Width);
+                itemViewKey.SetValue("SORT_COLUMN", appInstance.itemListSortManager.Column);
+                itemViewKey.SetValue("SORT_ORDER", appInstance.itemListSortManager.SortOrder);
 
-            // search view
-            searchViewKey.SetValue("VISIBLE", appInstance.panelSearch.Visible);
-            searchViewKey.SetValue("WIDTH", appInstance.panelSearch.Width);
-            searchViewKey.SetValue("HEIGHT", appInstance.panelSearch.Height);
-            searchViewKey.SetValue("COLUMN_0_WIDTH", appInstance.columnFoundItemName.Width);
-            searchViewKey.SetValue("SORT_COLUMN", appInstance.searchResultsListSortManager.Column);
-            searchViewKey.SetValue("SORT_ORDER", appInstance.searchResultsListSortManager.SortOrder);
-            searchViewKey.SetValue("SPLITTER_LOCATION_X", appInstance.splitterSearch.Location.X);
-            searchViewKey.SetValue("SPLITTER_LOCATION_Y", appInstance.splitterSearch.Location.Y);
-
-            // Every key is closed only on success; if any step above throws, the open keys stay
-            // held until they are finalized.
-            CloseConfig();
+                // search view
+                searchViewKey.SetValue("VISIBLE", appInstance.panelSearch.Visible);
+                searchViewKey.SetValue("WIDTH", appInstance.panelSearch.Width);
+                searchViewKey.SetValue("HEIGHT", appInstance.panelSearch.Height);
+                searchViewKey.SetValue("COLUMN_0_WIDTH", appInstance.columnFoundItemName.Width);
+                searchViewKey.SetValue("SORT_COLUMN", appInstance.searchResultsListSortManager.Column);
+                searchViewKey.SetValue("SORT_ORDER", appInstance.searchResultsListSortManager.SortOrder);
+                searchViewKey.SetValue("SPLITTER_LOCATION_X", appInstance.splitterSearch.Location.X);
+                searchViewKey.SetValue("SPLITTER_LOCATION_Y", appInstance.splitterSearch.Location.Y);
+            }
+            finally
+            {
+                // Every key is closed, also when a step above throws.
+                CloseConfig();
+            }
         }
 
         /// <summary>
@@ -137,78 +143,83 @@ namespace EzCDManager
             // key is denied.
             OpenConfig(false);
 
-            // main window
-            appInstance.StartPosition = FormStartPosition.Manual;
-            // Every read below casts GetValue straight to int, so a missing value (null) or a
-            // value of another registry type throws; the keys must hold everything SaveConfig
-            // writes.
-            appInstance.Location = new System.Drawing.Point((int)mainWinKey.GetValue("LOCATION_X"), (int)mainWinKey.GetValue("LOCATION_Y"));
-            appInstance.Width = (int)mainWinKey.GetValue("WIDTH");
-            appInstance.Height = (int)mainWinKey.GetValue("HEIGHT");
-            // The value was saved as the enum's name, since SetValue stores a non-numeric object
-            // as its string, so the names are matched as text here. Any other text leaves
-            // WindowState unchanged.
-            switch (mainWinKey.GetValue("WINDOW_STATE").ToString())
+            try
             {
-                case "Normal":
-                    appInstance.WindowState = FormWindowState.Normal;
-                    break;
-                case "Maximized":
-                    appInstance.WindowState = FormWindowState.Maximized;
-                    break;
-                case "Minimized":
-                    appInstance.WindowState = FormWindowState.Minimized;
-                    break;
+                // main window
+                appInstance.StartPosition = FormStartPosition.Manual;
+                // Every read below casts GetValue straight to int, so a missing value (null) or a
+                // value of another registry type throws; the keys must hold everything SaveConfig
+                // writes.
+                appInstance.Location = new System.Drawing.Point((int)mainWinKey.GetValue("LOCATION_X"), (int)mainWinKey.GetValue("LOCATION_Y"));
+                appInstance.Width = (int)mainWinKey.GetValue("WIDTH");
+                appInstance.Height = (int)mainWinKey.GetValue("HEIGHT");
+                // The value was saved as the enum's name, since SetValue stores a non-numeric object
+                // as its string, so the names are matched as text here. Any other text leaves
+                // WindowState unchanged.
+                switch (mainWinKey.GetValue("WINDOW_STATE").ToString())
+                {
+                    case "Normal":
+                        appInstance.WindowState = FormWindowState.Normal;
+                        break;
+                    case "Maximized":
+                        appInstance.WindowState = FormWindowState.Maximized;
+                        break;
+                    case "Minimized":
+                        appInstance.WindowState = FormWindowState.Minimized;
+                        break;
+                }
+
+                // db view
+                appInstance.treeViewDatabase.Width = (int)dbViewKey.GetValue("WIDTH");
+                appInstance.treeViewDatabase.Height = (int)dbViewKey.GetValue("HEIGHT");
+                appInstance.splitterDBView.Location = new System.Drawing.Point((int)dbViewKey.GetValue("SPLITTER_LOCATION_X"), (int)dbViewKey.GetValue("SPLITTER_LOCATION_Y"));
+
+                // item view
+                appInstance.listViewVolumeItemInfo.Width = (int)itemViewKey.GetValue("WIDTH");
+                appInstance.listViewVolumeItemInfo.Height = (int)itemViewKey.GetValue("HEIGHT");
+                appInstance.columnItemFileName.Width = (int)itemViewKey.GetValue("COLUMN_0_WIDTH");
+                appInstance.columnItemFileSize.Width = (int)itemViewKey.GetValue("COLUMN_1_WIDTH");
+                appInstance.columnItemFileChangedDateTime.Width = (int)itemViewKey.GetValue("COLUMN_2_WIDTH");
+                // The sort manager is rebuilt here before Sort is called, with one sorter type per
+                // column: text, file size, date.
+                appInstance.itemListSortManager = new EV.Windows.Forms.ListViewSortManager(appInstance.listViewVolumeItemInfo, typeof(EV.Windows.Forms.ListViewTextSort), typeof(EV.Windows.Forms.ListViewFileSizeSort), typeof(EV.Windows.Forms.ListViewDateSort));
+                // SORT_ORDER is stored as the SortOrder name; only "Descending" sorts descending, and
+                // every other value, including "None", falls back to ascending.
+                switch (itemViewKey.GetValue("SORT_ORDER").ToString().ToUpperInvariant())
+                {
+                    case "DESCENDING":
+                        appInstance.itemListSortManager.Sort((int)itemViewKey.GetValue("SORT_COLUMN"), SortOrder.Descending);
+                        break;
+                    default:
+                        appInstance.itemListSortManager.Sort((int)itemViewKey.GetValue("SORT_COLUMN"), SortOrder.Ascending);
+                        break;
+                }
+
+                // search view
+                appInstance.panelSearch.Visible = Boolean.Parse(searchViewKey.GetValue("VISIBLE").ToString().ToLower());
+                appInstance.SetToolBarButtonPushed("SEARCH", Boolean.Parse(searchViewKey.GetValue("VISIBLE").ToString().ToLower()));
+                appInstance.panelSearch.Width = (int)searchViewKey.GetValue("WIDTH");
+                appInstance.panelSearch.Height = (int)searchViewKey.GetValue("HEIGHT");
+                appInstance.columnFoundItemName.Width = (int)searchViewKey.GetValue("COLUMN_0_WIDTH");
+                // Built the same way as the item list's sort manager, with the same three sorter
+                // types, but bound to the search results list.
+                appInstance.searchResultsListSortManager = new EV.Windows.Forms.ListViewSortManager(appInstance.listViewSearchResults, typeof(EV.Windows.Forms.ListViewTextSort), typeof(EV.Windows.Forms.ListViewFileSizeSort), typeof(EV.Windows.Forms.ListViewDateSort));
+                switch (searchViewKey.GetValue("SORT_ORDER").ToString().ToUpperInvariant())
+                {
+                    case "DESCENDING":
+                        appInstance.searchResultsListSortManager.Sort((int)searchViewKey.GetValue("SORT_COLUMN"), SortOrder.Descending);
+                        break;
+                    default:
+                        appInstance.searchResultsListSortManager.Sort((int)searchViewKey.GetValue("SORT_COLUMN"), SortOrder.Ascending);
+                        break;
+                }
+                appInstance.splitterSearch.Location = new System.Drawing.Point((int)searchViewKey.GetValue("SPLITTER_LOCATION_X"), (int)searchViewKey.GetValue("SPLITTER_LOCATION_Y"));
             }
-
-            // db view
-            appInstance.treeViewDatabase.Width = (int)dbViewKey.GetValue("WIDTH");
-            appInstance.treeViewDatabase.Height = (int)dbViewKey.GetValue("HEIGHT");
-            appInstance.splitterDBView.Location = new System.Drawing.Point((int)dbViewKey.GetValue("SPLITTER_LOCATION_X"), (int)dbViewKey.GetValue("SPLITTER_LOCATION_Y"));
-
-            // item view
-            appInstance.listViewVolumeItemInfo.Width = (int)itemViewKey.GetValue("WIDTH");
-            appInstance.listViewVolumeItemInfo.Height = (int)itemViewKey.GetValue("HEIGHT");
-            appInstance.columnItemFileName.Width = (int)itemViewKey.GetValue("COLUMN_0_WIDTH");
-            appInstance.columnItemFileSize.Width = (int)itemViewKey.GetValue("COLUMN_1_WIDTH");
-            appInstance.columnItemFileChangedDateTime.Width = (int)itemViewKey.GetValue("COLUMN_2_WIDTH");
-            // The sort manager is rebuilt here before Sort is called, with one sorter type per
-            // column: text, file size, date.
-            appInstance.itemListSortManager = new EV.Windows.Forms.ListViewSortManager(appInstance.listViewVolumeItemInfo, typeof(EV.Windows.Forms.ListViewTextSort), typeof(EV.Windows.Forms.ListViewFileSizeSort), typeof(EV.Windows.Forms.ListViewDateSort));
-            // SORT_ORDER is stored as the SortOrder name; only "Descending" sorts descending, and
-            // every other value, including "None", falls back to ascending.
-            switch (itemViewKey.GetValue("SORT_ORDER").ToString().ToUpper())
+            finally
             {
-                case "DESCENDING":
-                    appInstance.itemListSortManager.Sort((int)itemViewKey.GetValue("SORT_COLUMN"), SortOrder.Descending);
-                    break;
-                default:
-                    appInstance.itemListSortManager.Sort((int)itemViewKey.GetValue("SORT_COLUMN"), SortOrder.Ascending);
-                    break;
+                // Every key is closed, also when a value is missing or malformed.
+                CloseConfig();
             }
-
-            // search view
-            appInstance.panelSearch.Visible = Boolean.Parse(searchViewKey.GetValue("VISIBLE").ToString().ToLower());
-            appInstance.SetToolBarButtonPushed("SEARCH", Boolean.Parse(searchViewKey.GetValue("VISIBLE").ToString().ToLower()));
-            appInstance.panelSearch.Width = (int)searchViewKey.GetValue("WIDTH");
-            appInstance.panelSearch.Height = (int)searchViewKey.GetValue("HEIGHT");
-            appInstance.columnFoundItemName.Width = (int)searchViewKey.GetValue("COLUMN_0_WIDTH");
-            // Built the same way as the item list's sort manager, with the same three sorter
-            // types, but bound to the search results list.
-            appInstance.searchResultsListSortManager = new EV.Windows.Forms.ListViewSortManager(appInstance.listViewSearchResults, typeof(EV.Windows.Forms.ListViewTextSort), typeof(EV.Windows.Forms.ListViewFileSizeSort), typeof(EV.Windows.Forms.ListViewDateSort));
-            switch (searchViewKey.GetValue("SORT_ORDER").ToString().ToUpper())
-            {
-                case "DESCENDING":
-                    appInstance.searchResultsListSortManager.Sort((int)searchViewKey.GetValue("SORT_COLUMN"), SortOrder.Descending);
-                    break;
-                default:
-                    appInstance.searchResultsListSortManager.Sort((int)searchViewKey.GetValue("SORT_COLUMN"), SortOrder.Ascending);
-                    break;
-            }
-            appInstance.splitterSearch.Location = new System.Drawing.Point((int)searchViewKey.GetValue("SPLITTER_LOCATION_X"), (int)searchViewKey.GetValue("SPLITTER_LOCATION_Y"));
-
-            // Reached only when every value loaded; a missing or malformed value skips this close.
-            CloseConfig();
         }
 
         /// <summary>
