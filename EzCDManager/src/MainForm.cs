@@ -1272,22 +1272,22 @@ namespace EzCDManager {
 				XmlNode treeNode = (XmlNode)node.Tag;
 				if(treeNode.Name == "database")
 				{
-					// Index 3 is Delete. The database root node cannot be deleted from the menu.
-					contextMenuItemOperations.MenuItems[3].Enabled = false;
+					// The database root node cannot be deleted from the menu.
+					menuItemDeleteEntry.Enabled = false;
 				}
 				else
 				{
-					contextMenuItemOperations.MenuItems[3].Enabled = true;
+					menuItemDeleteEntry.Enabled = true;
 				}
-				// Index 2 is Edit Label. It is disabled for directories and files and enabled for
+				// Edit Label is disabled for directories and files and enabled for
 				// database and volume nodes.
 				if(treeNode.Name == "directory" || treeNode.Name == "file")
 				{
-					contextMenuItemOperations.MenuItems[2].Enabled = false;
+					menuItemEditLabel.Enabled = false;
 				}
 				else
 				{				
-					contextMenuItemOperations.MenuItems[2].Enabled = true;
+					menuItemEditLabel.Enabled = true;
 				}
 				
 				contextMenuItemOperations.Show(treeViewDatabase, p);
@@ -1424,11 +1424,11 @@ namespace EzCDManager {
 				// Label is set here.
 				if(treeNode.Name == "directory" || treeNode.Name == "file")
 				{
-					contextMenuItemOperations.MenuItems[2].Enabled = false;
+					menuItemEditLabel.Enabled = false;
 				}
 				else
 				{				
-					contextMenuItemOperations.MenuItems[2].Enabled = true;
+					menuItemEditLabel.Enabled = true;
 				}
 				
 				contextMenuItemOperations.Show(listViewVolumeItemInfo, p);
