@@ -1363,8 +1363,8 @@ namespace EzCDManager {
 
 		private void textBoxSearchString_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			// Key value 13 is Enter, so pressing Enter in the search box runs the search.
-			if(e.KeyValue == 13)
+			// Pressing Enter in the search box runs the search.
+			if(e.KeyCode == Keys.Enter)
 			{
 				this.buttonStartSearch.PerformClick();
 			}
