@@ -1095,10 +1095,10 @@ namespace EzCDManager {
 			// File nodes must have id, size and last_write_time attributes. Size is a byte count
 			// that is formatted for display. last_write_time is a Windows file time, shown in
 			// local time.
-			ListViewItem item = new ListViewItem(((XmlNode)n.Attributes["id"]).Value);
-			long fileSize = Int64.Parse(((XmlNode)n.Attributes["size"]).Value);
+			ListViewItem item = new ListViewItem(n.Attributes["id"].Value);
+			long fileSize = Int64.Parse(n.Attributes["size"].Value);
 			item.SubItems.Add(BrideTec.Text.SpecializedStringBuilder.BuildFileSizeString(fileSize, false));
-			long fileTime = Int64.Parse(((XmlNode)n.Attributes["last_write_time"]).Value);
+			long fileTime = Int64.Parse(n.Attributes["last_write_time"].Value);
 			item.SubItems.Add(DateTime.FromFileTime(fileTime).ToString());
 			item.ImageIndex = 4;
 			item.Tag = node;
@@ -1172,7 +1172,7 @@ namespace EzCDManager {
 				XmlNode xmlNode = (XmlNode)node.Tag;
 				// Every visited node must carry a notes attribute when notes are searched,
 				// otherwise this dereference throws.
-				string notes = ((XmlNode)xmlNode.Attributes["notes"]).Value.ToLower();
+				string notes = xmlNode.Attributes["notes"].Value.ToLower();
 				if(wholeWordMatch && notes == toFind.ToLower())
 				{
 					foundNoteNode = node;
@@ -1354,7 +1354,7 @@ namespace EzCDManager {
 			this.listViewVolumeItemInfo.Items.Clear();
 			this.treeViewDatabase.SelectedNode = null;
 			// If the result has no tree node, the top node is selected instead.
-			if((TreeNode)item.Tag == null)
+			if(item.Tag == null)
 			{
 				this.treeViewDatabase.SelectedNode = treeViewDatabase.TopNode;
 			}
