@@ -1269,8 +1269,8 @@ namespace EzCDManager {
 				{
 					return;
 				}
-				XmlNode treeNode = (XmlNode)node.Tag;
-				if(treeNode.Name == "database")
+				XmlNode xmlNode = (XmlNode)node.Tag;
+				if(xmlNode.Name == "database")
 				{
 					// The database root node cannot be deleted from the menu.
 					menuItemDeleteEntry.Enabled = false;
@@ -1281,7 +1281,7 @@ namespace EzCDManager {
 				}
 				// Edit Label is disabled for directories and files and enabled for
 				// database and volume nodes.
-				if(treeNode.Name == "directory" || treeNode.Name == "file")
+				if(xmlNode.Name == "directory" || xmlNode.Name == "file")
 				{
 					menuItemEditLabel.Enabled = false;
 				}
@@ -1418,11 +1418,11 @@ namespace EzCDManager {
 				{
 					return;
 				}
-				XmlNode treeNode = (XmlNode)((TreeNode)item.Tag).Tag;
+				XmlNode xmlNode = (XmlNode)((TreeNode)item.Tag).Tag;
 
 				// Delete stays in whatever state the last tree right-click left it in. Only Edit
 				// Label is set here.
-				if(treeNode.Name == "directory" || treeNode.Name == "file")
+				if(xmlNode.Name == "directory" || xmlNode.Name == "file")
 				{
 					menuItemEditLabel.Enabled = false;
 				}
