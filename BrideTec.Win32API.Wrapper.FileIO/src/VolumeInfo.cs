@@ -60,9 +60,7 @@ namespace BrideTec.Win32API.Wrapper.FileIO
 		/// </summary>
 		public static int GetVolumeType(string rootPathName)
 		{
-			int driveType = GetDriveType(rootPathName);
-			
-			return driveType;
+			return GetDriveType(rootPathName);
 		}
 		
 		public static StringCollection ListVolumeRootPathStrings()
